@@ -123,8 +123,9 @@ namespace brivatia
 			}
 			else
 			{
-				// Queue the registration
-				pendingSurfaceMaterialTags.Add(collider, surfaceMaterial);
+				// Queue the registration, first tag winning here too
+				if (!pendingSurfaceMaterialTags.ContainsKey(collider))
+					pendingSurfaceMaterialTags.Add(collider, surfaceMaterial);
 			}
 		}
 
@@ -183,8 +184,9 @@ namespace brivatia
             }
             else
             {
-                // Queue the registration
-                pendingVisualMeshAssociations.Add(collider, visualMeshFilter);
+                // Queue the registration, first association winning here too
+                if (!pendingVisualMeshAssociations.ContainsKey(collider))
+                    pendingVisualMeshAssociations.Add(collider, visualMeshFilter);
             }
         }
 

@@ -29,8 +29,8 @@ namespace brivatia
 			if (visualMesh)
 				SurfaceMaterialManager.AddVisualMeshAssociation(this.colliders, this.visualMesh);
 
-			// Reads surfaceMaterialAsset without a null check, so a tag with no asset throws here.
-			if (surfaceMaterialAsset.canPaintCharacter && surfaceMaterialAsset.mudMaterialsConnected.Length > 0)
+			// A tag with no asset registers null and paints nothing.
+			if (surfaceMaterialAsset && surfaceMaterialAsset.canPaintCharacter && surfaceMaterialAsset.mudMaterialsConnected.Length > 0)
 			{
 				// With a visual mesh, its renderer is searched; otherwise the nearest renderer on
 				// this object or a parent.

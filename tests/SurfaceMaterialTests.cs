@@ -154,21 +154,25 @@ public class SurfaceMaterialTests : IDisposable
 	}
 
 	[Fact]
-	public void TheFirstTagAndVisualMeshOfAColliderWin()
+	public void TheFirstTagAndVisualMeshOfAColliderWinBeforeAndAfterTheManagerWakes()
 	{
-		StartManager();
 		var tag = Tag("pond", Make("water").AddComponent<MeshFilter>());
 		tag.gameObject.SendMessage("Start");
 		var collider = tag.GetComponent<Collider>();
-		SurfaceMaterialManager.TagCollider(collider, ScriptableObject.CreateInstance<SurfaceMaterialAsset>());
-		SurfaceMaterialManager.AddVisualMeshAssociation(collider, Make("ice").AddComponent<MeshFilter>());
+		var other = ScriptableObject.CreateInstance<SurfaceMaterialAsset>();
+		var ice = Make("ice").AddComponent<MeshFilter>();
+		SurfaceMaterialManager.TagCollider(collider, other);
+		SurfaceMaterialManager.AddVisualMeshAssociation(collider, ice);
+		StartManager();
+		SurfaceMaterialManager.TagCollider(collider, other);
+		SurfaceMaterialManager.AddVisualMeshAssociation(collider, ice);
 
 		Assert.Same(this.asset, Surface(collider));
 		Assert.Same(tag.visualMesh, VisualMesh(collider));
 	}
 
 	[Fact]
-	public void NoMaterialIsReadWithPaintingOffOrNoRenderer()
+	public void NoMaterialIsReadWithPaintingOffNoRendererOrNoAsset()
 	{
 		StartManager();
 		this.asset.mudMaterialsConnected = new[] { this.mud };
@@ -183,5 +187,10 @@ public class SurfaceMaterialTests : IDisposable
 		var bare = Tag("bare");
 		bare.gameObject.SendMessage("Start");
 		Assert.Null(bare.materialRead);
+
+		var unset = Tag("unset");
+		unset.surfaceMaterialAsset = null;
+		unset.gameObject.SendMessage("Start");
+		Assert.Null(unset.materialRead);
 	}
 }
